@@ -630,14 +630,14 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 				return true;
 			}
 
-			// Rating ids are unboxed straight from the ID cell, so that cell must hold a boxed
-			// int.
+			// Each selected row stands for the ratings of one value, so the rating values are
+			// unboxed from the Rating cell and sent with the topic and the shown date range.
 			List<int> ids = new List<int>();
 			foreach (DataGridViewRow row in GridView.SelectedRows)
-				ids.Add((int)row.Cells["ID"].Value);
+				ids.Add((int)row.Cells["Rating"].Value);
 
 			using (DeleteTopicRatingsCustomBackgroundWorker w = new DeleteTopicRatingsCustomBackgroundWorker(ExecContext,
-				mProject.CreateServiceUrlSecure(), mProject.LiveHelpKey, ids))
+				mProject.CreateServiceUrlSecure(), mProject.LiveHelpKey, mTopic ?? mAutoTopic, ids, mFromDateTimeFilter, mToDateTimeFilter))
 			using (ThreadProgressDialog dlg = new ThreadProgressDialog())
 			{
 				dlg.InitLocalizedStrings();

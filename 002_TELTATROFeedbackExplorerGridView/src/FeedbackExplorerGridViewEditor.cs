@@ -250,7 +250,7 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 			// hold: this editor charts, the root editor supports charting, and the running
 			// application's product name matches this exact string. Otherwise the strip ends with
 			// the date filter.
-			if (CanSendToCharting && RootEditor.SupportsCharting && Application.ProductName == "TorbeTra FeedbackExplorer")
+			if (CanSendToCharting && RootEditor.SupportsCharting && System.Windows.Forms.Application.ProductName == "TorbeTra FeedbackExplorer")
 			{
 				Command.AddSeparatorTo(strip);
 				new MiscSelectChartingColumnCommand().AddTo(this, strip);

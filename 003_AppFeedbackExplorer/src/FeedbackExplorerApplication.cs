@@ -7,7 +7,7 @@
  */
 namespace App.FeedbackExplorer
 {
-	public class FeedbackExplorerApplication : B3.AppKit.Application
+	public class FeedbackExplorerApplication : TELTATRO.AppKit.Application
 	{
 		/// <summary>
 		/// The same key also seeds the update checker in InitShared, so changing it moves both
@@ -49,11 +49,11 @@ namespace App.FeedbackExplorer
 			}
 		}
 
-		public override B3.CoreKit.ReleaseStatus ReleaseStatus
+		public override TELTATRO.CoreKit.ReleaseStatus ReleaseStatus
 		{
 			get
 			{
-				return B3.CoreKit.ReleaseStatus.Final;
+				return TELTATRO.CoreKit.ReleaseStatus.Final;
 			}
 		}
 		/// <summary>
@@ -65,19 +65,19 @@ namespace App.FeedbackExplorer
 			this.RunSplash = true;
 			this.SupportsLocalization = true;
 			this.SupportsLocalizationEditor = true;
-			B3.CoreKit.Branding.Name = B3.CoreKit.Brand.TorbeTra;
+			TELTATRO.CoreKit.Branding.Name = TELTATRO.CoreKit.Brand.TorbeTra;
 
 			// Set the version expiration date if the application has not been released.
-			if (this.ReleaseStatus != B3.CoreKit.ReleaseStatus.Final)
+			if (this.ReleaseStatus != TELTATRO.CoreKit.ReleaseStatus.Final)
 			{
 				this.ExpiresOn = System.DateTime.Parse("June 1, 2010", new System.Globalization.NumberFormatInfo());
 			}
-			this.Icon = B3.AppKit.ApplicationResources.Shared.GetSharedIcon(typeof(B3.FeedbackExplorerMdiEditorApi.Resources), "Application.Icon");
+			this.Icon = TELTATRO.AppKit.ApplicationResources.Shared.GetSharedIcon(typeof(TELTATRO.FeedbackExplorerMdiEditorApi.Resources), "Application.Icon");
 		}
 
 		protected override void RegisterFileExtensions()
 		{
-			B3.InstallFeedbackExplorerKit.FeedbackExplorerFileExtensions.Install();
+			TELTATRO.InstallFeedbackExplorerKit.FeedbackExplorerFileExtensions.Install();
 		}
 
 		protected override void InitShared()
@@ -85,19 +85,19 @@ namespace App.FeedbackExplorer
 			// Base set-up runs first, and the assignments below then add this application's own
 			// links and guides.
 			base.InitShared();
-			B3.CoreKit.GlobalVariables.ApplicationReleaseDate = B3.CoreKit.Value.GetDateTimeValue("June 15, 2010", System.DateTime.MinValue);
-			this.CheckForUpdatesController = new B3.CheckForUpdatesKit.CheckForUpdatesController(this.RegistryRoot);
-			this.StartPageUrl = new B3.CoreKit.Url("http://register.fabrikam.example/StartPage/FeedbackExplorer/RTM_3.0/FabrikamFeedbackExplorer.xml");
-			this.GettingStartedGuideUrl = new B3.CoreKit.Url("resources:Guides/FeedbackExplorerGettingStartedGuide.pdf");
-			this.UserForumsUrl = new B3.CoreKit.Url("http://forums.fabrikam.example/");
-			this.DebugReportUrl = new B3.CoreKit.Url("http://www.fabrikam.example/bugs/submit.aspx?p=FeedbackExplorer&v=3.0");
+			TELTATRO.CoreKit.GlobalVariables.ApplicationReleaseDate = TELTATRO.CoreKit.Value.GetDateTimeValue("June 15, 2010", System.DateTime.MinValue);
+			this.CheckForUpdatesController = new TELTATRO.CheckForUpdatesKit.CheckForUpdatesController(this.RegistryRoot);
+			this.StartPageUrl = new TELTATRO.CoreKit.Url("http://register.fabrikam.example/StartPage/FeedbackExplorer/RTM_3.0/FabrikamFeedbackExplorer.xml");
+			this.GettingStartedGuideUrl = new TELTATRO.CoreKit.Url("resources:Guides/FeedbackExplorerGettingStartedGuide.pdf");
+			this.UserForumsUrl = new TELTATRO.CoreKit.Url("http://forums.fabrikam.example/");
+			this.DebugReportUrl = new TELTATRO.CoreKit.Url("http://www.fabrikam.example/bugs/submit.aspx?p=FeedbackExplorer&v=3.0");
 			// The getting-started guide appears both in this list and as the dedicated guide link
 			// set above.
-			this.HelpGuides.Add(B3.CoreKit.Url.CreateWithTitle("resources:Guides/FeedbackExplorerQuickGuide.pdf", "Quick Guide"));
-			this.HelpGuides.Add(B3.CoreKit.Url.CreateWithTitle("resources:Guides/FeedbackExplorerGettingStartedGuide.pdf", "Getting Started Guide"));
-			this.HelpGuides.Add(B3.CoreKit.Url.CreateWithTitle("resources:Guides/FeedbackExplorerWhatsNewGuide.pdf", "What’s New Guide"));
-			this.HelpGuides.Add(B3.CoreKit.Url.CreateWithTitle("resources:Guides/FeedbackExplorerKeyFeaturesGuide.pdf", "Key Features Guide"));
-			this.HelpGuides.Add(B3.CoreKit.Url.CreateWithTitle("resources:Guides/FeedbackExplorerShortcuts.pdf", "Shortcuts"));
+			this.HelpGuides.Add(TELTATRO.CoreKit.Url.CreateWithTitle("resources:Guides/FeedbackExplorerQuickGuide.pdf", "Quick Guide"));
+			this.HelpGuides.Add(TELTATRO.CoreKit.Url.CreateWithTitle("resources:Guides/FeedbackExplorerGettingStartedGuide.pdf", "Getting Started Guide"));
+			this.HelpGuides.Add(TELTATRO.CoreKit.Url.CreateWithTitle("resources:Guides/FeedbackExplorerWhatsNewGuide.pdf", "What’s New Guide"));
+			this.HelpGuides.Add(TELTATRO.CoreKit.Url.CreateWithTitle("resources:Guides/FeedbackExplorerKeyFeaturesGuide.pdf", "Key Features Guide"));
+			this.HelpGuides.Add(TELTATRO.CoreKit.Url.CreateWithTitle("resources:Guides/FeedbackExplorerShortcuts.pdf", "Shortcuts"));
 		}
 		/// <summary>
 		/// Windows Forms needs a single-threaded apartment on the UI thread for the clipboard,
@@ -110,7 +110,7 @@ namespace App.FeedbackExplorer
 			// Must run before RunEditor, because the editor window opens only after the shared
 			// start-up steps have finished.
 			shared.StartUpShared();
-			B3.AppKit.Application.Shared.RunEditor(new B3.FeedbackExplorerMdiEditorKit.FeedbackExplorerMdiEditor());
+			TELTATRO.AppKit.Application.Shared.RunEditor(new TELTATRO.FeedbackExplorerMdiEditorKit.FeedbackExplorerMdiEditor());
 		}
 	}
 }
