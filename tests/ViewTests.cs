@@ -1,0 +1,87 @@
+/*
+ * The feedback views, each filled from the server stand-in through its own editor class.
+ */
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using TELTATRO.AppKit;
+using TELTATRO.FeedbackExplorerGridViewEditorKit;
+using TELTATRO.FeedbackExplorerTopicEditorKit;
+using Xunit;
+
+namespace FeedbackExplorer.Tests
+{
+	public class ViewTests
+	{
+		[Theory]
+		[InlineData(typeof(FeedbackExplorerCommentsGridViewEditor), "CommentID")]
+		[InlineData(typeof(FeedbackExplorerCshCallsGridViewEditor), "CshCallCount")]
+		[InlineData(typeof(FeedbackExplorerNoSearchResultsGridViewEditor), "SearchCount")]
+		[InlineData(typeof(FeedbackExplorerOSStatisticsGridViewEditor), "ViewCount")]
+		[InlineData(typeof(FeedbackExplorerBrowserStatisticsGridViewEditor), "ViewCount")]
+		[InlineData(typeof(FeedbackExplorerIndexingSynonymEditor), "Words")]
+		public void EachViewFillsFromTheServerForTheCurrentProject(Type viewType, string column)
+		{
+			using (Server server = new Server())
+				Ui.Run(() =>
+				{
+					var mdi = Program.Start();
+					Program.Open<FeedbackExplorerTopicsGridViewEditor>(mdi, server);
+					Editor view = mdi.ShowView(viewType);
+					Program.Loaded(view);
+
+					DataGridView grid = Grid(view);
+					Assert.NotEmpty(grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow && !string.IsNullOrEmpty(Convert.ToString(r.Cells[column].Value))));
+				});
+		}
+
+		static DataGridView Grid(Control parent)
+		{
+			foreach (Control c in parent.Controls)
+			{
+				DataGridView grid = c as DataGridView ?? Grid(c);
+				if (grid != null)
+					return grid;
+			}
+			return null;
+		}
+
+		[Fact]
+		public void OperatingSystemPercentagesAddUpToAHundred()
+		{
+			using (Server server = new Server())
+				Ui.Run(() =>
+				{
+					var mdi = Program.Start();
+					Program.Open<FeedbackExplorerTopicsGridViewEditor>(mdi, server);
+					var os = Program.Show<FeedbackExplorerOSStatisticsGridViewEditor>(mdi);
+
+					float sum = os.GridView.Rows.Cast<DataGridViewRow>().Sum(r => (float)r.Cells["ViewPercentage"].Value);
+					Assert.Equal(3, os.GridView.Rows.Count);
+					Assert.InRange(sum, 99.8f, 100.2f);
+				});
+		}
+
+		[Fact]
+		public void AnOlderServersSingleRatingsAreGroupedByValueInTheTopicView()
+		{
+			using (Server server = new Server(2))
+				Ui.Run(() =>
+				{
+					var mdi = Program.Start();
+					var topics = Program.Open<FeedbackExplorerTopicsGridViewEditor>(mdi, server);
+					DataGridViewRow welcome = topics.GridView.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells["Path"].Value == "Content/Welcome.htm");
+					topics.GridView.ClearSelection();
+					welcome.Selected = true;
+					Ui.Command(topics, new EditPropertiesCommand());
+					var ratings = ((FeedbackDialogPage)((FeedbackExplorerTopicEditor)mdi.ActiveEditor).PropertiesDialog.FindPage("Feedback")).RatingGridView;
+					Program.Loaded(ratings);
+
+					var counts = ratings.GridView.Rows.Cast<DataGridViewRow>().ToDictionary(r => (int)r.Cells["Rating"].Value, r => Convert.ToInt32(r.Cells["RatingCount"].Value));
+					Assert.Equal(2, counts.Count);
+					Assert.Equal(2, counts[80]);
+					Assert.Equal(1, counts[100]);
+				});
+		}
+	}
+}
