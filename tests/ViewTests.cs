@@ -4,6 +4,8 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using Client.Service.FeedbackExplorer;
+using TELTATRO.CoreKit;
 using TELTATRO.AppKit;
 using TELTATRO.FeedbackExplorerGridViewEditorKit;
 using TELTATRO.FeedbackExplorerTopicEditorKit;
@@ -81,6 +83,28 @@ namespace FeedbackExplorer.Tests
 					Assert.Equal(2, counts.Count);
 					Assert.Equal(2, counts[80]);
 					Assert.Equal(1, counts[100]);
+				});
+		}
+	
+		[Fact]
+		public void ALiveViewPageAddedToATopicViewPointsItsBrowserAtTheTopicsLivePage()
+		{
+			using (Server server = new Server())
+				Ui.Run(() =>
+				{
+					FeedbackExplorerFile project = new FeedbackExplorerFile();
+					project.Load(new Url(server.ProjectPath));
+					Url url = new Url("Content/Welcome.htm") { OpenAs = "lhtopic", Tag = project };
+					FeedbackExplorerTopicEditor topicView = (FeedbackExplorerTopicEditor)FeedbackExplorerTopicEditor.CreateEditor(url);
+					Form form = new Form();
+					form.Controls.Add(topicView);
+					form.Show();
+					topicView.Init();
+					topicView.PropertiesDialog.AddPage(new LiveViewDialogPage(), "Live View");
+					topicView.Open(url);
+
+					CustomWebBrowser browser = (CustomWebBrowser)topicView.PropertiesDialog.FindPage("Live View").Controls["mWebBrowser"];
+					Assert.Equal(new Uri("http://localhost:" + new Uri(project.CreateServiceUrl().ToString()).Port + "/live/Content/Welcome.htm"), browser.Url);
 				});
 		}
 	}
