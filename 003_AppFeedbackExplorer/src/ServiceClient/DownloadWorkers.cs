@@ -19,41 +19,22 @@ namespace Client.Service.FeedbackExplorer
 	/// <summary>
 	/// Downloads the viewed topics with their view, comment and rating counts (GetTopics).
 	/// </summary>
-	public class GetTopicsCustomBackgroundWorker : OpenXmlDocumentCustomBackgroundWorker
+	public class GetTopicsCustomBackgroundWorker : ServiceDocumentWorker
 	{
-		/// <summary>
-		/// The request this worker sends.
-		/// </summary>
-		private readonly ServiceRequest mRequest;
-
 		/// <summary>
 		/// Create a worker for the project's topics within the date range.
 		/// </summary>
 		public GetTopicsCustomBackgroundWorker(ExecContext context, IUrl serviceUrl, string key, DateTime? from, DateTime? to)
-			: base(context)
+			: base(context, new ServiceRequest(serviceUrl, "GetTopics", null, "key", key, "from", from, "to", to))
 		{
-			mRequest = new ServiceRequest(serviceUrl, "GetTopics", null, "key", key, "from", from, "to", to);
-		}
-
-		/// <summary>
-		/// Sends the request.
-		/// </summary>
-		protected override void OnDoWork(DoWorkEventArgs e)
-		{
-			Document = mRequest.Send();
 		}
 	}
 
 	/// <summary>
 	/// Downloads the comments of the project or of one topic (GetComments).
 	/// </summary>
-	public class GetCommentsCustomBackgroundWorker : OpenXmlDocumentCustomBackgroundWorker
+	public class GetCommentsCustomBackgroundWorker : ServiceDocumentWorker
 	{
-		/// <summary>
-		/// The request this worker sends.
-		/// </summary>
-		private readonly ServiceRequest mRequest;
-
 		/// <summary>
 		/// Create a worker for the project's comments with the status (null: all) and date range.
 		/// </summary>
@@ -66,45 +47,22 @@ namespace Client.Service.FeedbackExplorer
 		/// Create a worker for one topic's comments; topic is the encoded topic id.
 		/// </summary>
 		public GetCommentsCustomBackgroundWorker(ExecContext context, IUrl serviceUrl, string key, string topic, CommentStatus? filter, DateTime? from, DateTime? to)
-			: base(context)
+			: base(context, new ServiceRequest(serviceUrl, "GetComments", null, "key", key, "topic", topic, "status", filter, "from", from, "to", to))
 		{
-			mRequest = new ServiceRequest(serviceUrl, "GetComments", null, "key", key, "topic", topic, "status", filter, "from", from, "to", to);
-		}
-
-		/// <summary>
-		/// Sends the request.
-		/// </summary>
-		protected override void OnDoWork(DoWorkEventArgs e)
-		{
-			Document = mRequest.Send();
 		}
 	}
 
 	/// <summary>
 	/// Downloads the context-sensitive help calls with their counts (GetCshCalls).
 	/// </summary>
-	public class GetCshCallsCustomBackgroundWorker : OpenXmlDocumentCustomBackgroundWorker
+	public class GetCshCallsCustomBackgroundWorker : ServiceDocumentWorker
 	{
-		/// <summary>
-		/// The request this worker sends.
-		/// </summary>
-		private readonly ServiceRequest mRequest;
-
 		/// <summary>
 		/// Create a worker for the project's CSH calls within the date range.
 		/// </summary>
 		public GetCshCallsCustomBackgroundWorker(ExecContext context, IUrl serviceUrl, string key, DateTime? from, DateTime? to)
-			: base(context)
+			: base(context, new ServiceRequest(serviceUrl, "GetCshCalls", null, "key", key, "from", from, "to", to))
 		{
-			mRequest = new ServiceRequest(serviceUrl, "GetCshCalls", null, "key", key, "from", from, "to", to);
-		}
-
-		/// <summary>
-		/// Sends the request.
-		/// </summary>
-		protected override void OnDoWork(DoWorkEventArgs e)
-		{
-			Document = mRequest.Send();
 		}
 	}
 
@@ -112,84 +70,42 @@ namespace Client.Service.FeedbackExplorer
 	/// Downloads the search queries that returned the given number of results, with how often
 	/// each was searched (GetSearchQueries).
 	/// </summary>
-	public class GetSearchQueriesCustomBackgroundWorker : OpenXmlDocumentCustomBackgroundWorker
+	public class GetSearchQueriesCustomBackgroundWorker : ServiceDocumentWorker
 	{
-		/// <summary>
-		/// The request this worker sends.
-		/// </summary>
-		private readonly ServiceRequest mRequest;
-
 		/// <summary>
 		/// Create a worker for the searches with resultCount results within the date range.
 		/// </summary>
 		public GetSearchQueriesCustomBackgroundWorker(ExecContext context, IUrl serviceUrl, string key, int resultCount, DateTime? from, DateTime? to)
-			: base(context)
+			: base(context, new ServiceRequest(serviceUrl, "GetSearchQueries", null, "key", key, "resultCount", resultCount, "from", from, "to", to))
 		{
-			mRequest = new ServiceRequest(serviceUrl, "GetSearchQueries", null, "key", key, "resultCount", resultCount, "from", from, "to", to);
-		}
-
-		/// <summary>
-		/// Sends the request.
-		/// </summary>
-		protected override void OnDoWork(DoWorkEventArgs e)
-		{
-			Document = mRequest.Send();
 		}
 	}
 
 	/// <summary>
 	/// Downloads the views per operating system with their share (GetOSStatistics).
 	/// </summary>
-	public class GetOSStatisticsCustomBackgroundWorker : OpenXmlDocumentCustomBackgroundWorker
+	public class GetOSStatisticsCustomBackgroundWorker : ServiceDocumentWorker
 	{
-		/// <summary>
-		/// The request this worker sends.
-		/// </summary>
-		private readonly ServiceRequest mRequest;
-
 		/// <summary>
 		/// Create a worker for the operating systems within the date range.
 		/// </summary>
 		public GetOSStatisticsCustomBackgroundWorker(ExecContext context, IUrl serviceUrl, string key, DateTime? from, DateTime? to)
-			: base(context)
+			: base(context, new ServiceRequest(serviceUrl, "GetOSStatistics", null, "key", key, "from", from, "to", to))
 		{
-			mRequest = new ServiceRequest(serviceUrl, "GetOSStatistics", null, "key", key, "from", from, "to", to);
-		}
-
-		/// <summary>
-		/// Sends the request.
-		/// </summary>
-		protected override void OnDoWork(DoWorkEventArgs e)
-		{
-			Document = mRequest.Send();
 		}
 	}
 
 	/// <summary>
 	/// Downloads the views per browser with their share (GetBrowserStatistics).
 	/// </summary>
-	public class GetBrowserStatisticsCustomBackgroundWorker : OpenXmlDocumentCustomBackgroundWorker
+	public class GetBrowserStatisticsCustomBackgroundWorker : ServiceDocumentWorker
 	{
-		/// <summary>
-		/// The request this worker sends.
-		/// </summary>
-		private readonly ServiceRequest mRequest;
-
 		/// <summary>
 		/// Create a worker for the browsers within the date range.
 		/// </summary>
 		public GetBrowserStatisticsCustomBackgroundWorker(ExecContext context, IUrl serviceUrl, string key, DateTime? from, DateTime? to)
-			: base(context)
+			: base(context, new ServiceRequest(serviceUrl, "GetBrowserStatistics", null, "key", key, "from", from, "to", to))
 		{
-			mRequest = new ServiceRequest(serviceUrl, "GetBrowserStatistics", null, "key", key, "from", from, "to", to);
-		}
-
-		/// <summary>
-		/// Sends the request.
-		/// </summary>
-		protected override void OnDoWork(DoWorkEventArgs e)
-		{
-			Document = mRequest.Send();
 		}
 	}
 
@@ -202,29 +118,15 @@ namespace Client.Service.FeedbackExplorer
 	/// Downloads one topic's ratings (GetTopicRatings): grouped by value with their count from
 	/// server version 3, single records below.
 	/// </summary>
-	public class GetTopicRatingsCustomBackgroundWorker : OpenXmlDocumentCustomBackgroundWorker
+	public class GetTopicRatingsCustomBackgroundWorker : ServiceDocumentWorker
 	{
-		/// <summary>
-		/// The request this worker sends.
-		/// </summary>
-		private readonly ServiceRequest mRequest;
-
 		/// <summary>
 		/// Create a worker for a topic's ratings within the date range; topic is the encoded topic
 		/// id, from which the server reads the project key.
 		/// </summary>
 		public GetTopicRatingsCustomBackgroundWorker(ExecContext context, IUrl serviceUrl, string topic, DateTime? from, DateTime? to)
-			: base(context)
+			: base(context, new ServiceRequest(serviceUrl, "GetTopicRatings", null, "topic", topic, "from", from, "to", to))
 		{
-			mRequest = new ServiceRequest(serviceUrl, "GetTopicRatings", null, "topic", topic, "from", from, "to", to);
-		}
-
-		/// <summary>
-		/// Sends the request.
-		/// </summary>
-		protected override void OnDoWork(DoWorkEventArgs e)
-		{
-			Document = mRequest.Send();
 		}
 	}
 

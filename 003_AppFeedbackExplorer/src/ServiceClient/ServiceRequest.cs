@@ -2,9 +2,11 @@
  * The one HTTP request that every feedback service worker makes: the service address joined with
  * an operation name, the query parameters URL-encoded (dates as ISO 8601), an optional XML body
  * sent as a POST, and the XML reply read back. A non-2xx reply or a connection failure throws a
- * WebException, which a worker lets reach its caller as the completed event's Error.
+ * WebException, which a worker lets reach its caller as the completed event's Error. The two
+ * worker bases send one request in OnDoWork, keeping the reply or not.
  */
 using System;
+using System.ComponentModel;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,6 +14,7 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Xml;
+using TELTATRO.AppKit;
 using TELTATRO.CoreKit;
 
 namespace Client.Service.FeedbackExplorer
@@ -150,5 +153,55 @@ namespace Client.Service.FeedbackExplorer
 		}
 
 		#endregion Methods
+	}
+
+	/// <summary>
+	/// A worker that sends one request and keeps the reply as its Document.
+	/// </summary>
+	public abstract class ServiceDocumentWorker : OpenXmlDocumentCustomBackgroundWorker
+	{
+		/// <summary>
+		/// The request this worker sends.
+		/// </summary>
+		private readonly ServiceRequest mRequest;
+
+		internal ServiceDocumentWorker(ExecContext context, ServiceRequest request)
+			: base(context)
+		{
+			mRequest = request;
+		}
+
+		/// <summary>
+		/// Sends the request.
+		/// </summary>
+		protected override void OnDoWork(DoWorkEventArgs e)
+		{
+			Document = mRequest.Send();
+		}
+	}
+
+	/// <summary>
+	/// A worker that sends one request that changes the service's records.
+	/// </summary>
+	public abstract class ServiceUpdateWorker : CustomBackgroundWorker
+	{
+		/// <summary>
+		/// The request this worker sends.
+		/// </summary>
+		private readonly ServiceRequest mRequest;
+
+		internal ServiceUpdateWorker(ExecContext context, ServiceRequest request)
+			: base(context)
+		{
+			mRequest = request;
+		}
+
+		/// <summary>
+		/// Sends the request.
+		/// </summary>
+		protected override void OnDoWork(DoWorkEventArgs e)
+		{
+			mRequest.Send();
+		}
 	}
 }

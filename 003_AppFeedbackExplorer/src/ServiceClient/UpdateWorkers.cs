@@ -19,28 +19,14 @@ namespace Client.Service.FeedbackExplorer
 	/// <summary>
 	/// Uploads the project's synonyms document (SetSynonyms).
 	/// </summary>
-	public class SetTargetSynonymFileCustomBackgroundWorker : CustomBackgroundWorker
+	public class SetTargetSynonymFileCustomBackgroundWorker : ServiceUpdateWorker
 	{
-		/// <summary>
-		/// The request this worker sends.
-		/// </summary>
-		private readonly ServiceRequest mRequest;
-
 		/// <summary>
 		/// Create a worker that uploads doc as the project's synonyms.
 		/// </summary>
 		public SetTargetSynonymFileCustomBackgroundWorker(ExecContext context, IUrl serviceUrl, string key, XmlDocument doc)
-			: base(context)
+			: base(context, new ServiceRequest(serviceUrl, "SetSynonyms", doc, "key", key))
 		{
-			mRequest = new ServiceRequest(serviceUrl, "SetSynonyms", doc, "key", key);
-		}
-
-		/// <summary>
-		/// Sends the request.
-		/// </summary>
-		protected override void OnDoWork(DoWorkEventArgs e)
-		{
-			mRequest.Send();
 		}
 	}
 
@@ -52,112 +38,56 @@ namespace Client.Service.FeedbackExplorer
 	/// <summary>
 	/// Resets the call counts of CSH ids (ResetCshCallCounts).
 	/// </summary>
-	public class ResetCshCallCountsCustomBackgroundWorker : CustomBackgroundWorker
+	public class ResetCshCallCountsCustomBackgroundWorker : ServiceUpdateWorker
 	{
-		/// <summary>
-		/// The request this worker sends.
-		/// </summary>
-		private readonly ServiceRequest mRequest;
-
 		/// <summary>
 		/// Create a worker that resets the calls of the given CSH ids.
 		/// </summary>
 		public ResetCshCallCountsCustomBackgroundWorker(ExecContext context, IUrl serviceUrl, string key, List<string> cshIds)
-			: base(context)
+			: base(context, new ServiceRequest(serviceUrl, "ResetCshCallCounts", ServiceRequest.ListBody(cshIds, null), "key", key))
 		{
-			mRequest = new ServiceRequest(serviceUrl, "ResetCshCallCounts", ServiceRequest.ListBody(cshIds, null), "key", key);
-		}
-
-		/// <summary>
-		/// Sends the request.
-		/// </summary>
-		protected override void OnDoWork(DoWorkEventArgs e)
-		{
-			mRequest.Send();
 		}
 	}
 
 	/// <summary>
 	/// Sets the search counts of queries (ResetSearchCounts).
 	/// </summary>
-	public class ResetSearchCountsCustomBackgroundWorker : CustomBackgroundWorker
+	public class ResetSearchCountsCustomBackgroundWorker : ServiceUpdateWorker
 	{
-		/// <summary>
-		/// The request this worker sends.
-		/// </summary>
-		private readonly ServiceRequest mRequest;
-
 		/// <summary>
 		/// Create a worker that makes the count of queries[i] values[i].
 		/// </summary>
 		public ResetSearchCountsCustomBackgroundWorker(ExecContext context, IUrl serviceUrl, string key, List<string> queries, List<int> values)
-			: base(context)
+			: base(context, new ServiceRequest(serviceUrl, "ResetSearchCounts", ServiceRequest.ListBody(queries, values), "key", key))
 		{
-			mRequest = new ServiceRequest(serviceUrl, "ResetSearchCounts", ServiceRequest.ListBody(queries, values), "key", key);
-		}
-
-		/// <summary>
-		/// Sends the request.
-		/// </summary>
-		protected override void OnDoWork(DoWorkEventArgs e)
-		{
-			mRequest.Send();
 		}
 	}
 
 	/// <summary>
 	/// Resets the views of topics (ResetTopicViews).
 	/// </summary>
-	public class ResetTopicViewsCustomBackgroundWorker : CustomBackgroundWorker
+	public class ResetTopicViewsCustomBackgroundWorker : ServiceUpdateWorker
 	{
-		/// <summary>
-		/// The request this worker sends.
-		/// </summary>
-		private readonly ServiceRequest mRequest;
-
 		/// <summary>
 		/// Create a worker that resets the views of the topics at the given paths.
 		/// </summary>
 		public ResetTopicViewsCustomBackgroundWorker(ExecContext context, IUrl serviceUrl, string key, List<string> paths)
-			: base(context)
+			: base(context, new ServiceRequest(serviceUrl, "ResetTopicViews", ServiceRequest.ListBody(paths, null), "key", key))
 		{
-			mRequest = new ServiceRequest(serviceUrl, "ResetTopicViews", ServiceRequest.ListBody(paths, null), "key", key);
-		}
-
-		/// <summary>
-		/// Sends the request.
-		/// </summary>
-		protected override void OnDoWork(DoWorkEventArgs e)
-		{
-			mRequest.Send();
 		}
 	}
 
 	/// <summary>
 	/// Resets the ratings of topics (ResetTopicRatings).
 	/// </summary>
-	public class ResetTopicRatingsCustomBackgroundWorker : CustomBackgroundWorker
+	public class ResetTopicRatingsCustomBackgroundWorker : ServiceUpdateWorker
 	{
-		/// <summary>
-		/// The request this worker sends.
-		/// </summary>
-		private readonly ServiceRequest mRequest;
-
 		/// <summary>
 		/// Create a worker that resets the ratings of the topics at the given paths.
 		/// </summary>
 		public ResetTopicRatingsCustomBackgroundWorker(ExecContext context, IUrl serviceUrl, string key, List<string> paths)
-			: base(context)
+			: base(context, new ServiceRequest(serviceUrl, "ResetTopicRatings", ServiceRequest.ListBody(paths, null), "key", key))
 		{
-			mRequest = new ServiceRequest(serviceUrl, "ResetTopicRatings", ServiceRequest.ListBody(paths, null), "key", key);
-		}
-
-		/// <summary>
-		/// Sends the request.
-		/// </summary>
-		protected override void OnDoWork(DoWorkEventArgs e)
-		{
-			mRequest.Send();
 		}
 	}
 
@@ -169,57 +99,29 @@ namespace Client.Service.FeedbackExplorer
 	/// <summary>
 	/// Sets the status of comments; Discarded deletes them (SetCommentStatus).
 	/// </summary>
-	public class SetCommentStatusCustomBackgroundWorker : CustomBackgroundWorker
+	public class SetCommentStatusCustomBackgroundWorker : ServiceUpdateWorker
 	{
-		/// <summary>
-		/// The request this worker sends.
-		/// </summary>
-		private readonly ServiceRequest mRequest;
-
 		/// <summary>
 		/// Create a worker that gives the comments with the given ids the status.
 		/// </summary>
 		public SetCommentStatusCustomBackgroundWorker(ExecContext context, IUrl serviceUrl, string key, List<string> commentIds, CommentStatus status)
-			: base(context)
+			: base(context, new ServiceRequest(serviceUrl, "SetCommentStatus", ServiceRequest.ListBody(commentIds, null), "key", key, "status", status))
 		{
-			mRequest = new ServiceRequest(serviceUrl, "SetCommentStatus", ServiceRequest.ListBody(commentIds, null), "key", key, "status", status);
-		}
-
-		/// <summary>
-		/// Sends the request.
-		/// </summary>
-		protected override void OnDoWork(DoWorkEventArgs e)
-		{
-			mRequest.Send();
 		}
 	}
 
 	/// <summary>
 	/// Deletes ratings of one topic (DeleteTopicRatings).
 	/// </summary>
-	public class DeleteTopicRatingsCustomBackgroundWorker : CustomBackgroundWorker
+	public class DeleteTopicRatingsCustomBackgroundWorker : ServiceUpdateWorker
 	{
-		/// <summary>
-		/// The request this worker sends.
-		/// </summary>
-		private readonly ServiceRequest mRequest;
-
 		/// <summary>
 		/// Create a worker that deletes the ratings of the topic (its encoded topic id) whose value
 		/// is one of ratings and whose date lies in the range (a null end is open).
 		/// </summary>
 		public DeleteTopicRatingsCustomBackgroundWorker(ExecContext context, IUrl serviceUrl, string key, string topic, List<int> ratings, DateTime? from, DateTime? to)
-			: base(context)
+			: base(context, new ServiceRequest(serviceUrl, "DeleteTopicRatings", ServiceRequest.ListBody(ratings, null), "key", key, "topic", topic, "from", from, "to", to))
 		{
-			mRequest = new ServiceRequest(serviceUrl, "DeleteTopicRatings", ServiceRequest.ListBody(ratings, null), "key", key, "topic", topic, "from", from, "to", to);
-		}
-
-		/// <summary>
-		/// Sends the request.
-		/// </summary>
-		protected override void OnDoWork(DoWorkEventArgs e)
-		{
-			mRequest.Send();
 		}
 	}
 
