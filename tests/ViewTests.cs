@@ -33,7 +33,7 @@ namespace FeedbackExplorer.Tests
 					Program.Loaded(view);
 
 					DataGridView grid = Grid(view);
-					Assert.NotEmpty(grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow && !string.IsNullOrEmpty(Convert.ToString(r.Cells[column].Value))));
+					Assert.Contains(grid.Rows.Cast<DataGridViewRow>(), r => !r.IsNewRow && !string.IsNullOrEmpty(Convert.ToString(r.Cells[column].Value)));
 				});
 		}
 

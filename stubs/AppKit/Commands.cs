@@ -219,7 +219,7 @@ namespace TELTATRO.AppKit
 						item.Text = cc.Caption;
 					return;
 				}
-				if (cc.Items != null)
+				if (cc.Items != null && cc.LoadNewItems)
 				{
 					combo.Items.Clear();
 					b.Prompt = null;

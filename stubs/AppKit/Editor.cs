@@ -2,7 +2,8 @@
  * Stand-in for the application framework's editors (TELTATRO.AppKit): an editor is a control with
  * an optional tool strip, info bar and context menu around its body. Init loads its settings,
  * builds the body, the strips and the info bar, then its capabilities; Run starts the automatic
- * download of a view that shows no file; Open reads a file and calls OnOpened. Downloads run in
+ * download of a view that shows no file; Open reads a file and calls OnOpened. An editor without
+ * tool strips offers its standard items in its context menu. Downloads run in
  * the background and come back through OpenDownloadedDocument on the UI thread. Standard commands
  * (info bar, save, save to, print, close, properties) are answered here. Settings are kept per
  * RegistryRoot in the user's registry, so they survive a restart.
@@ -203,7 +204,10 @@ namespace TELTATRO.AppKit
 				Controls.Add(mToolStrip);
 				BuildStandardToolStripItems(mToolStrip);
 			}
+			// An editor without tool strips offers its standard items in its context menu.
 			mContextMenu = new ContextMenuStrip();
+			if (!CanUseToolStrips)
+				BuildStandardToolStripItems(mContextMenu);
 			BuildContextMenu(mContextMenu);
 			mContextMenu.Opening += delegate { CommandRouter.UpdateUI(this); };
 			if (mContextMenu.Items.Count > 0)
@@ -232,9 +236,13 @@ namespace TELTATRO.AppKit
 		{
 		}
 
+		/// <summary>
+		/// Sets what the editor can do once it is built: by default, an editor that shows a file
+		/// can save it.
+		/// </summary>
 		protected virtual void PostInitCapabilities()
 		{
-			CanSave = CanSaveAs = CanSaveTo = CurrentUrl != null || CanSaveTo;
+			CanSave = CanSaveAs = CanSaveTo = CurrentUrl != null;
 		}
 
 		protected virtual void BuildStandardToolStripItems(ToolStrip strip)
