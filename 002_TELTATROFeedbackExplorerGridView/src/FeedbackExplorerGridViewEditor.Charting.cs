@@ -333,13 +333,10 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 						else
 							series.IsValueShownAsLabel = true;
 
-						// Point i takes its legend text from grid row i's X value cell, so this
-						// relies on the bound points following grid row order.
+						// Point i takes its legend text from the X value of the data source row it
+						// was bound from, which under the selected-rows filter is not grid row i.
 						for (int i = 0; i < series.Points.Count; i++)
-						{
-							DataGridViewRow row = GridView.Rows[i];
-							series.Points[i].LegendText = row.Cells[ChartAxisXValueColumn].Value.ToString();
-						}
+							series.Points[i].LegendText = ((DataTable)Chart.DataSource).Rows[i][ChartAxisXValueColumn].ToString();
 					}
 				}
 			}

@@ -504,10 +504,7 @@ namespace TELTATRO.AppKit
 						pd.DefaultPageSettings = mPageSettings;
 					pd.PrintPage += OnPrintPage;
 					if (cc.Command is FilePrintPreviewCommand)
-					{
-						using (PrintPreviewDialog dlg = new PrintPreviewDialog() { Document = pd })
-							dlg.ShowDialog(this);
-					}
+						ShowPrintPreview();
 					else if (cc.Command is FilePrintPageSetupCommand)
 					{
 						using (PageSetupDialog dlg = new PageSetupDialog() { Document = pd })
@@ -523,6 +520,25 @@ namespace TELTATRO.AppKit
 				}
 			});
 			return true;
+		}
+
+		/// <summary>
+		/// Draws the page onto a letter-sized sheet with one-inch margins, at one pixel per
+		/// hundredth of an inch, and shows it; no printer is needed.
+		/// </summary>
+		private void ShowPrintPreview()
+		{
+			using (Bitmap page = new Bitmap(850, 1100))
+			using (Dialog preview = new Dialog() { Text = "Print Preview", ClientSize = new Size(520, 660) })
+			{
+				using (Graphics g = Graphics.FromImage(page))
+				{
+					g.Clear(Color.White);
+					OnPrintPage(this, new PrintPageEventArgs(g, new Rectangle(100, 100, 650, 900), new Rectangle(0, 0, 850, 1100), mPageSettings));
+				}
+				preview.Controls.Add(new PictureBox() { Name = "mPage", Image = page, Dock = DockStyle.Fill, SizeMode = PictureBoxSizeMode.Zoom, BackColor = SystemColors.AppWorkspace });
+				preview.Run(this);
+			}
 		}
 
 		protected virtual void OnPrintPage(object sender, PrintPageEventArgs e)
