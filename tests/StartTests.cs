@@ -57,5 +57,30 @@ namespace FeedbackExplorer.Tests
 					Assert.Equal(counts.OrderByDescending(c => c), counts);
 				});
 		}
+	
+		[Fact]
+		public void TheShownViewFollowsTheProjectChosenInTheFileBarWhenIdle()
+		{
+			using (Server first = new Server())
+			using (Server second = new Server())
+				Ui.Run(() =>
+				{
+					var mdi = Program.Start();
+					var firstProject = Program.Open<FeedbackExplorerTopicsGridViewEditor>(mdi, first).Project;
+					Program.Open<FeedbackExplorerTopicsGridViewEditor>(mdi, second);
+					var comments = Program.Show<FeedbackExplorerCommentsGridViewEditor>(mdi);
+					Assert.NotSame(firstProject, comments.Project);
+
+					ToolStripComboBox fileBar = mdi.Controls.OfType<ToolStrip>().Single().Items.OfType<ToolStripComboBox>().Single();
+					Assert.Equal(new[] { "fbtest", "fbtest" }, fileBar.Items.Cast<object>().Select(i => i.ToString().Substring(0, 6)));
+					fileBar.SelectedIndex = 0;
+					var before = comments.Document;
+					Ui.Idle();
+					Program.Loaded(comments, before);
+
+					Assert.Same(firstProject, FeedbackExplorerFile.CurrentFile);
+					Assert.Same(firstProject, comments.Project);
+				});
+		}
 	}
 }

@@ -77,6 +77,18 @@ namespace FeedbackExplorer.Tests
 		}
 
 		/// <summary>
+		/// Runs the message loop for a moment, so that it raises the application's Idle event.
+		/// </summary>
+		public static void Idle()
+		{
+			Form moment = new Form() { ShowInTaskbar = false };
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer() { Interval = 300 };
+			timer.Tick += delegate { timer.Dispose(); moment.Close(); };
+			timer.Start();
+			System.Windows.Forms.Application.Run(moment);
+		}
+
+		/// <summary>
 		/// Answers the next modal dialog that opens during the call.
 		/// </summary>
 		public static void Answer<T>(Action<T> answer) where T : Form
