@@ -48,10 +48,20 @@ namespace FeedbackExplorer.Tests
 			{
 				Queue.Add(() =>
 				{
+					// A dialog that nothing answers would hang the run: it is closed, and the test fails.
+					System.Windows.Forms.Timer watchdog = new System.Windows.Forms.Timer() { Interval = 60000 };
+					watchdog.Tick += delegate
+					{
+						error = new TimeoutException("A modal dialog was left unanswered.");
+						foreach (Form f in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+							f.Close();
+					};
+					watchdog.Start();
 					try { body(); }
-					catch (Exception ex) { error = ex; }
+					catch (Exception ex) { error = error ?? ex; }
 					finally
 					{
+						watchdog.Dispose();
 						foreach (Form f in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToArray())
 							f.Dispose();
 						FeedbackExplorerFile.CurrentFile = null;
