@@ -5,4 +5,4 @@ set -e
 cd "$(dirname "$0")"
 dotnet build FeedbackExplorer.Tests.csproj
 RUNNER=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48)/xunit.console.exe
-HOME=$(mktemp -d) xvfb-run -a -s "-screen 0 1280x1024x24" mono "$RUNNER" bin/Debug/net48/FeedbackExplorer.Tests.dll -parallel none "$@"
+HOME=$(mktemp -d) timeout 900 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$RUNNER" bin/Debug/net48/FeedbackExplorer.Tests.dll -parallel none "$@"

@@ -33,6 +33,11 @@ namespace Client.Service.FeedbackExplorer
 		/// </summary>
 		private int? mServerVersion;
 
+		/// <summary>
+		/// When the server was last asked in vain.
+		/// </summary>
+		private DateTime mLastFailure = DateTime.MinValue;
+
 		#endregion Fields
 
 
@@ -86,12 +91,13 @@ namespace Client.Service.FeedbackExplorer
 
 		/// <summary>
 		/// Gets the version the server reports, asked once with a GET; 0 while it can't be had.
+		/// A server that can't be reached is asked again after 30 seconds.
 		/// </summary>
 		public int ServerVersion
 		{
 			get
 			{
-				if (mServerVersion == null)
+				if (mServerVersion == null && DateTime.Now - mLastFailure > TimeSpan.FromSeconds(30))
 				{
 					try
 					{
@@ -100,10 +106,10 @@ namespace Client.Service.FeedbackExplorer
 					}
 					catch (Exception)
 					{
-						return 0;	// not cached: asked again next time
+						mLastFailure = DateTime.Now;	// asked again after a while, not on every update
 					}
 				}
-				return mServerVersion.Value;
+				return mServerVersion ?? 0;
 			}
 		}
 
