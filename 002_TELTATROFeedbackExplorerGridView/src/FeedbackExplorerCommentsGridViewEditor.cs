@@ -252,8 +252,8 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 			}
 
 			// The request carries the secure service URL, the project's key, the topic (null for
-			// every topic), the status filter and both date range fields. A change to any of them takes effect only on the next call
-			// to this method.
+			// every topic), the status filter and both date range fields. A change to any of them
+			// takes effect only on the next call to this method.
 			GetCommentsCustomBackgroundWorker worker = new GetCommentsCustomBackgroundWorker(ExecContext, Project.CreateServiceUrlSecure(),
 				Project.LiveHelpKey, mTopic, CommentStatusFilter, mFromDateTimeFilter, mToDateTimeFilter);
 			BeginDownloadDocument(worker);
