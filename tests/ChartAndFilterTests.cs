@@ -32,11 +32,6 @@ namespace FeedbackExplorer.Tests
 			Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\TorbeTra", false);
 		}
 
-		static Chart ChartOf(Control c)
-		{
-			return c as Chart ?? c.Controls.Cast<Control>().Select(ChartOf).FirstOrDefault(x => x != null);
-		}
-
 		static DataGridViewRow[] Rows(FeedbackExplorerGridViewEditor view)
 		{
 			return view.GridView.Rows.Cast<DataGridViewRow>().ToArray();
@@ -178,7 +173,7 @@ namespace FeedbackExplorer.Tests
 				Ui.Run(() =>
 				{
 					var topics = Program.Open<FeedbackExplorerTopicsGridViewEditor>(Program.Start(), server);
-					Chart chart = ChartOf(topics);
+					Chart chart = Ui.All<Chart>(topics)[0];
 					Assert.Equal(6, chart.Series.Single().Points.Count);
 					Assert.Equal(SeriesChartType.Column, chart.Series[0].ChartType);
 					Assert.Equal("Topics", chart.Titles[0].Text);
@@ -187,7 +182,7 @@ namespace FeedbackExplorer.Tests
 					Assert.Equal(SeriesChartType.Pie, chart.Series.Single().ChartType);
 					Assert.Equal(SeriesChartType.Pie, Ui.Command(topics, new MiscSetChartTypeCommand(), true).Value);
 					var again = Program.Open<FeedbackExplorerTopicsGridViewEditor>(Program.Start(), server);
-					Assert.Equal(SeriesChartType.Pie, ChartOf(again).Series.Single().ChartType);
+					Assert.Equal(SeriesChartType.Pie, Ui.All<Chart>(again)[0].Series.Single().ChartType);
 
 					Ui.Answer<Dialog>(d =>
 					{
@@ -210,7 +205,7 @@ namespace FeedbackExplorer.Tests
 				Ui.Run(() =>
 				{
 					var topics = Program.Open<FeedbackExplorerTopicsGridViewEditor>(Program.Start(), server);
-					Chart chart = ChartOf(topics);
+					Chart chart = Ui.All<Chart>(topics)[0];
 					Ui.Answer<ChartDataFilterDialog>(d =>
 					{
 						Ui.Find<NumericUpDown>(d, "mNumItemsControl").Value = 3;
@@ -248,7 +243,7 @@ namespace FeedbackExplorer.Tests
 					var mdi = Program.Start();
 					Program.Open<FeedbackExplorerTopicsGridViewEditor>(mdi, server);
 					var os = Program.Show<FeedbackExplorerOSStatisticsGridViewEditor>(mdi);
-					Chart chart = ChartOf(os);
+					Chart chart = Ui.All<Chart>(os)[0];
 					Assert.Equal(SeriesChartType.Pie, chart.Series.Single().ChartType);
 					Assert.Equal("#PERCENT{P1}", chart.Series[0].Label);
 					Assert.Single(chart.Legends);

@@ -43,7 +43,7 @@ namespace FeedbackExplorer.Tests
 					Ui.Command(Select(topics, "Path", Welcome, FirstProject), new EditPropertiesCommand());
 					int row = Select(topics, "Path", Troubleshooting).GridView.SelectedRows[0].Index;
 					typeof(DataGridView).GetMethod("OnCellDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(topics.GridView, new object[] { new DataGridViewCellEventArgs(0, row) });
-					Assert.Equal(new[] { FirstProject, Troubleshooting, Welcome }, All<FeedbackExplorerTopicEditor>(topics.RootEditor).Select(v => v.CurrentUrl.ToString()).OrderBy(p => p));
+					Assert.Equal(new[] { FirstProject, Troubleshooting, Welcome }, Ui.All<FeedbackExplorerTopicEditor>(topics.RootEditor).Select(v => v.CurrentUrl.ToString()).OrderBy(p => p));
 				});
 		}
 
@@ -55,7 +55,7 @@ namespace FeedbackExplorer.Tests
 				{
 					var comments = View<FeedbackExplorerCommentsGridViewEditor>(server);
 					// Idle update passes keep the status list (refilling it starves the timers).
-					ToolStripComboBox list = All<ToolStrip>(comments)[0].Items.OfType<ToolStripComboBox>().Last();
+					ToolStripComboBox list = Ui.All<ToolStrip>(comments)[0].Items.OfType<ToolStripComboBox>().Last();
 					object entry = list.Items[1];
 					CommandRouter.UpdateUI(comments);
 					Assert.Same(entry, list.Items[1]);
@@ -127,11 +127,11 @@ namespace FeedbackExplorer.Tests
 					var topics = Program.Open<FeedbackExplorerTopicsGridViewEditor>(Program.Start(), server);
 					Ui.Command(Select(topics, "Path", Moderating), new EditPropertiesCommand());
 					Ui.Command(Select(topics, "Path", Welcome), new EditPropertiesCommand());
-					var unrated = All<FeedbackExplorerTopicEditor>(Mdi(topics))[0];
+					var unrated = Ui.All<FeedbackExplorerTopicEditor>(Mdi(topics))[0];
 					var topic = (FeedbackExplorerTopicEditor)Mdi(topics).ActiveEditor;
 
 					// The tool strip reaches the focused comments grid.
-					var comments = All<FeedbackExplorerTopicCommentsGridViewEditor>(topic).Single();
+					var comments = Ui.All<FeedbackExplorerTopicCommentsGridViewEditor>(topic).Single();
 					Ui.WaitFor(() => comments.Document != null);
 					Assert.Equal(new[] { "2|Accepted", "1|Accepted" }, Rows(comments, "CommentID", "Status"));
 					Select(comments, "CommentID", "2").GridView.Focus();
@@ -139,11 +139,11 @@ namespace FeedbackExplorer.Tests
 					Assert.Equal(new[] { "2|Hidden", "1|Accepted" }, Rows(comments, "CommentID", "Status"));
 
 					// The Rating tab fetches the average on each activation; its grid's menu deletes ratings.
-					TabControl tabs = All<TabControl>(topic)[0];
+					TabControl tabs = Ui.All<TabControl>(topic)[0];
 					tabs.SelectedIndex = 1;
 					TextBox average = Ui.Find<TextBox>(topic, "mAverage");
 					Ui.WaitFor(() => average.Text == "87");
-					var ratings = All<FeedbackExplorerTopicRatingsGridViewEditor>(topic).Single();
+					var ratings = Ui.All<FeedbackExplorerTopicRatingsGridViewEditor>(topic).Single();
 					Assert.Equal(new[] { "100|1", "80|2" }, Rows(ratings, "Rating", "RatingCount"));
 					Select(ratings, "Rating", "80");
 					CommandRouter.UpdateUI(ratings);
@@ -155,7 +155,7 @@ namespace FeedbackExplorer.Tests
 					Ui.WaitFor(() => average.Text == "100");
 					Act(topics, new ViewRefreshCommand(), null, false);
 					Assert.Equal(new[] { FirstProject + "|3", Welcome + "|1", Troubleshooting + "|2" }, Rows(topics, "Path", "FeedbackCount").Take(3));
-					All<TabControl>(unrated)[0].SelectedIndex = 1;
+					Ui.All<TabControl>(unrated)[0].SelectedIndex = 1;
 					Ui.WaitFor(() => Ui.Find<TextBox>(unrated, "mAverage").Text == "Not yet rated");
 
 					string message = null;
@@ -172,10 +172,10 @@ namespace FeedbackExplorer.Tests
 				Ui.Run(() =>
 				{
 					Editor empty = Program.Start().ShowView(typeof(FeedbackExplorerIndexingSynonymEditor));
-					Assert.Equal("(no project loaded)", All<EmptyEditorNoteControl>(empty).Single().Text);
+					Assert.Equal("(no project loaded)", Ui.All<EmptyEditorNoteControl>(empty).Single().Text);
 
 					var synonyms = View<FeedbackExplorerIndexingSynonymEditor>(server);
-					DataGridView grid = All<DataGridView>(synonyms).Single();
+					DataGridView grid = Ui.All<DataGridView>(synonyms).Single();
 					Assert.Equal("help, assistance, support", grid.Rows[0].Cells[0].Value);
 					grid.Rows[0].Cells[0].Value = "help, aid";
 					Ui.Command(synonyms, new FileSaveCommand());
@@ -184,7 +184,7 @@ namespace FeedbackExplorer.Tests
 					Assert.Contains("Words=\"help, aid\"", File.ReadAllText(copy));
 					File.Delete(copy);
 
-					grid = All<DataGridView>(View<FeedbackExplorerIndexingSynonymEditor>(server)).Single();
+					grid = Ui.All<DataGridView>(View<FeedbackExplorerIndexingSynonymEditor>(server)).Single();
 					Assert.Equal(new[] { "help, aid", "install, setup, installation", "shortcut, hotkey, key combination", "comment, feedback, remark" },
 						grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells[0].Value));
 				});
@@ -278,23 +278,11 @@ namespace FeedbackExplorer.Tests
 			string[] shown = null;
 			Ui.Answer<PropertiesDialog>(d =>
 			{
-				shown = All<Dialog>(d).Select(p => p.Name).Concat(fields.Select(f => string.Join(",", d.Controls.Find("sync_attribute_" + f, true).Select(c => c.Text)))).ToArray();
+				shown = Ui.All<Dialog>(d).Select(p => p.Name).Concat(fields.Select(f => string.Join(",", d.Controls.Find("sync_attribute_" + f, true).Select(c => c.Text)))).ToArray();
 				Ui.Click(d, "mOK");
 			});
 			Ui.Command(view, new EditPropertiesCommand());
 			return shown;
-		}
-
-		static List<T> All<T>(Control parent) where T : Control
-		{
-			List<T> found = new List<T>();
-			foreach (Control c in parent.Controls)
-			{
-				if (c is T)
-					found.Add((T)c);
-				found.AddRange(All<T>(c));
-			}
-			return found;
 		}
 	}
 }

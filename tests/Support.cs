@@ -5,6 +5,7 @@
  */
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -113,6 +114,21 @@ namespace FeedbackExplorer.Tests
 				answer(form);
 			};
 			timer.Start();
+		}
+
+		/// <summary>
+		/// Every control of the type below the parent, in tree order.
+		/// </summary>
+		public static List<T> All<T>(Control parent) where T : Control
+		{
+			List<T> found = new List<T>();
+			foreach (Control c in parent.Controls)
+			{
+				if (c is T)
+					found.Add((T)c);
+				found.AddRange(All<T>(c));
+			}
+			return found;
 		}
 
 		public static T Find<T>(Control parent, string name) where T : Control

@@ -32,20 +32,9 @@ namespace FeedbackExplorer.Tests
 					Editor view = mdi.ShowView(viewType);
 					Program.Loaded(view);
 
-					DataGridView grid = Grid(view);
+					DataGridView grid = Ui.All<DataGridView>(view)[0];
 					Assert.Contains(grid.Rows.Cast<DataGridViewRow>(), r => !r.IsNewRow && !string.IsNullOrEmpty(Convert.ToString(r.Cells[column].Value)));
 				});
-		}
-
-		static DataGridView Grid(Control parent)
-		{
-			foreach (Control c in parent.Controls)
-			{
-				DataGridView grid = c as DataGridView ?? Grid(c);
-				if (grid != null)
-					return grid;
-			}
-			return null;
 		}
 
 		[Fact]
