@@ -237,12 +237,10 @@ namespace TELTATRO.AppKit
 		}
 
 		/// <summary>
-		/// Sets what the editor can do once it is built: by default, an editor that shows a file
-		/// can save it.
+		/// Sets what the editor can do once it is built; by default it can do nothing more.
 		/// </summary>
 		protected virtual void PostInitCapabilities()
 		{
-			CanSave = CanSaveAs = CanSaveTo = CurrentUrl != null;
 		}
 
 		protected virtual void BuildStandardToolStripItems(ToolStrip strip)
