@@ -215,11 +215,19 @@ namespace TELTATRO.AppKit
 			Workers.Start(w);
 		}
 
+		/// <summary>
+		/// The entries of a list box or combo box; null for any other control.
+		/// </summary>
+		private static System.Collections.IList ListItems(Control c)
+		{
+			if (c is ListBox)
+				return ((ListBox)c).Items;
+			return c is ComboBox ? ((ComboBox)c).Items : null;
+		}
+
 		public void AddList(Control c, DialogItemList items, bool selectFirst)
 		{
-			ListBox list = c as ListBox;
-			ComboBox combo = c as ComboBox;
-			System.Collections.IList target = list != null ? (System.Collections.IList)list.Items : combo.Items;
+			System.Collections.IList target = ListItems(c);
 			target.Clear();
 			foreach (DialogItem item in items)
 				target.Add(item);
@@ -229,9 +237,9 @@ namespace TELTATRO.AppKit
 
 		public void SetControl(Control c, object value)
 		{
-			if (c is ListBox || c is ComboBox)
+			System.Collections.IList items = ListItems(c);
+			if (items != null)
 			{
-				System.Collections.IList items = c is ListBox ? (System.Collections.IList)((ListBox)c).Items : ((ComboBox)c).Items;
 				for (int i = 0; i < items.Count; i++)
 					if (object.Equals(((DialogItem)items[i]).Key, value))
 						((ListControl)c).SelectedIndex = i;
@@ -251,10 +259,11 @@ namespace TELTATRO.AppKit
 
 		public object GetControl(Control c)
 		{
-			if (c is ListBox || c is ComboBox)
+			System.Collections.IList items = ListItems(c);
+			if (items != null)
 			{
-				DialogItem item = (c is ListBox ? ((ListBox)c).SelectedItem : ((ComboBox)c).SelectedItem) as DialogItem;
-				return item == null ? null : item.Key;
+				int index = ((ListControl)c).SelectedIndex;
+				return index < 0 ? null : ((DialogItem)items[index]).Key;
 			}
 			if (c is DateTimePicker)
 			{
