@@ -1,6 +1,8 @@
 /*
  * The start of the program and the opening of a project.
  */
+using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -40,6 +42,8 @@ namespace FeedbackExplorer.Tests
 				Assert.Equal(new[] { "&File", "&View", "&Help", "Quick Guide", "Getting Started Guide", "What’s New Guide", "Key Features Guide", "Shortcuts", "", "&About Fabrikam Feedback Explorer V3" }, menus);
 				using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Classes\.fbconf"))
 					Assert.Equal("FeedbackExplorer.Project", key.GetValue(""));
+				// Each guide of the Help menu ships in the Resources folder beside the program.
+				Assert.All(TELTATRO.AppKit.Application.Shared.HelpGuides, g => Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", g.ToString().Substring("resources:".Length)))));
 			});
 		}
 

@@ -180,6 +180,7 @@ namespace TELTATRO.AppKit
 				Button ok = new Button() { Name = "mOK", Text = SharedStrings.DialogOK, Bounds = new Rectangle(about.ClientSize.Width - 87, about.ClientSize.Height - 35, 75, 23) };
 				about.Controls.Add(ok);
 				about.AcceptButton = ok;
+				about.CancelButton = ok;
 				about.Run(owner);
 			}
 		}
