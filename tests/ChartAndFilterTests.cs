@@ -8,6 +8,7 @@ using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
 using System.Xml;
@@ -87,7 +88,11 @@ namespace FeedbackExplorer.Tests
 						Ui.Find<CheckBox>(d, "mEnabled").Checked = true;
 						Ui.Find<RadioButton>(d, "mRange").Checked = true;
 						seen.Add("on, range enabled: " + from.Enabled);
-						from.Checked = true;
+						// A click on From's check box ticks it and shows a date at once.
+						MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, 8, from.Height / 2, 0);
+						foreach (string handler in new[] { "OnMouseDown", "OnMouseUp" })
+							typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(from, new object[] { click });
+						seen.Add("from checked: " + from.Checked + ", " + from.CustomFormat);
 						from.Value = since;
 						seen.Add(Press(d, "mOK").ToString());
 					});
@@ -131,7 +136,7 @@ namespace FeedbackExplorer.Tests
 					Ui.WaitFor(() => DateTime.Now > end);
 					Assert.Same(before, again.Document);
 					Assert.Equal("Date Filter: This Year", DateFilter(again).Caption);
-					Assert.Equal(new[] { "off, range enabled: False", "on, range enabled: True", "OK", "preset, range enabled: False, list enabled: True", "OK", "Cancel" }, seen);
+					Assert.Equal(new[] { "off, range enabled: False", "on, range enabled: True", "from checked: True, MMMM dd, yyyy - h:mm:ss tt", "OK", "preset, range enabled: False, list enabled: True", "OK", "Cancel" }, seen);
 				});
 		}
 
@@ -270,8 +275,10 @@ namespace FeedbackExplorer.Tests
 					var topics = Program.Open<FeedbackExplorerTopicsGridViewEditor>(Program.Start(), server);
 					Bitmap page = null;
 					Rectangle margins = new Rectangle(100, 100, 650, 900);
-					Ui.Answer<Dialog>(d => { page = new Bitmap(Ui.Find<PictureBox>(d, "mPage").Image); d.Close(); });
+					DialogResult closed = DialogResult.None;
+					Ui.Answer<Dialog>(d => { page = new Bitmap(Ui.Find<PictureBox>(d, "mPage").Image); closed = Ui.Escape(d); });
 					Ui.Command(topics, new FilePrintPreviewCommand());
+					Assert.Equal(DialogResult.Cancel, closed);
 
 					var inked = Enumerable.Range(0, page.Width * page.Height).Where(i => i % 5 == 0)
 						.Select(i => new Point(i % page.Width, i / page.Width)).Where(p => page.GetPixel(p.X, p.Y).ToArgb() != Color.White.ToArgb()).ToArray();

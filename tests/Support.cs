@@ -142,6 +142,19 @@ namespace FeedbackExplorer.Tests
 		}
 
 		/// <summary>
+		/// Presses Escape in the dialog and gives the result it closes with; a dialog that Escape
+		/// leaves open is closed, so that the fault fails the test instead of hanging it.
+		/// </summary>
+		public static DialogResult Escape(Form dialog)
+		{
+			typeof(Form).GetMethod("ProcessDialogKey", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(dialog, new object[] { Keys.Escape });
+			DialogResult result = dialog.DialogResult;
+			if (result == DialogResult.None)
+				dialog.Close();
+			return result;
+		}
+
+		/// <summary>
 		/// Answers the next question with Yes (mOK) or No (mCancel).
 		/// </summary>
 		public static void Confirm(bool yes)

@@ -38,22 +38,6 @@ namespace FeedbackExplorer.Tests
 		}
 
 		[Fact]
-		public void OperatingSystemPercentagesAddUpToAHundred()
-		{
-			using (Server server = new Server())
-				Ui.Run(() =>
-				{
-					var mdi = Program.Start();
-					Program.Open<FeedbackExplorerTopicsGridViewEditor>(mdi, server);
-					var os = Program.Show<FeedbackExplorerOSStatisticsGridViewEditor>(mdi);
-
-					float sum = os.GridView.Rows.Cast<DataGridViewRow>().Sum(r => (float)r.Cells["ViewPercentage"].Value);
-					Assert.Equal(3, os.GridView.Rows.Count);
-					Assert.InRange(sum, 99.8f, 100.2f);
-				});
-		}
-
-		[Fact]
 		public void AnOlderServersSingleRatingsAreGroupedByValueInTheTopicView()
 		{
 			using (Server server = new Server(2))

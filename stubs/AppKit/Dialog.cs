@@ -173,13 +173,34 @@ namespace TELTATRO.AppKit
 				else if (c is ComboBox)
 					((ComboBox)c).SelectedIndexChanged += delegate { OnUpdateUI(control); };
 				else if (c is DateTimePicker)
-					((DateTimePicker)c).ValueChanged += delegate { OnUpdateUI(control); };
+					HookPicker((DateTimePicker)c);
 				else if (c is NumericUpDown)
 					((NumericUpDown)c).ValueChanged += delegate { OnUpdateUI(control); };
 				else if (c is TextBoxBase)
 					c.TextChanged += delegate { OnUpdateUI(control); };
 				HookControls(c);
 			}
+		}
+
+		/// <summary>
+		/// Runs OnUpdateUI when the picker's value changes, and when a click or key ticks or clears its
+		/// check box, which raises no event under Mono; the picker is then repainted, which Mono leaves
+		/// undone after a key.
+		/// </summary>
+		private void HookPicker(DateTimePicker picker)
+		{
+			bool isChecked = picker.Checked;
+			Action changed = delegate
+			{
+				if (picker.Checked == isChecked)
+					return;
+				isChecked = picker.Checked;
+				OnUpdateUI(picker);
+				picker.Invalidate();
+			};
+			picker.ValueChanged += delegate { isChecked = picker.Checked; OnUpdateUI(picker); };
+			picker.MouseUp += delegate { changed(); };
+			picker.KeyUp += delegate { changed(); };
 		}
 
 		#endregion
@@ -350,7 +371,7 @@ namespace TELTATRO.AppKit
 	public class PropertiesDialog : Dialog
 	{
 		private TabControl mTabs = new TabControl() { Dock = DockStyle.Fill };
-		private Panel mButtons = new Panel() { Dock = DockStyle.Bottom, Height = 35 };
+		private Panel mButtons = new Panel() { Dock = DockStyle.Bottom, Size = new Size(460, 35) };
 		private System.Collections.Generic.Dictionary<string, Dialog> mPages = new System.Collections.Generic.Dictionary<string, Dialog>();
 
 		public PropertiesDialog()
@@ -361,6 +382,7 @@ namespace TELTATRO.AppKit
 			Button cancel = new Button() { Name = "mCancel", Text = SharedStrings.DialogCancel, Anchor = AnchorStyles.Right | AnchorStyles.Top, Bounds = new Rectangle(373, 6, 75, 23) };
 			mButtons.Controls.Add(ok);
 			mButtons.Controls.Add(cancel);
+			CancelButton = cancel;
 			Controls.Add(mTabs);
 			Controls.Add(mButtons);
 			mTabs.SelectedIndexChanged += delegate
@@ -475,9 +497,10 @@ namespace TELTATRO.AppKit
 			FormBorderStyle = FormBorderStyle.FixedDialog;
 			MinimizeBox = false;
 			MaximizeBox = false;
-			Label label = new Label() { Name = "mMessage", Text = message, Location = new Point(12, 12), MaximumSize = new Size(420, 0), AutoSize = true };
+			Label label = new Label() { Name = "mMessage", Text = message, Location = new Point(12, 12) };
+			Size size = TextRenderer.MeasureText(message, label.Font, new Size(420, 0), TextFormatFlags.WordBreak);
+			label.Size = size;
 			Controls.Add(label);
-			Size size = label.GetPreferredSize(new Size(420, 0));
 			int top = 24 + size.Height;
 			ClientSize = new Size(Math.Max(250, size.Width + 24), top + 35);
 			Button ok = new Button() { Name = "mOK", Text = question ? "Yes" : SharedStrings.DialogOK, Bounds = new Rectangle(ClientSize.Width - (question ? 168 : 87), top, 75, 23) };
@@ -489,6 +512,8 @@ namespace TELTATRO.AppKit
 				Controls.Add(no);
 				CancelButton = no;
 			}
+			else
+				CancelButton = ok;
 		}
 	}
 

@@ -534,7 +534,10 @@ namespace TELTATRO.AppKit
 					g.Clear(Color.White);
 					OnPrintPage(this, new PrintPageEventArgs(g, new Rectangle(100, 100, 650, 900), new Rectangle(0, 0, 850, 1100), mPageSettings));
 				}
-				preview.Controls.Add(new PictureBox() { Name = "mPage", Image = page, Dock = DockStyle.Fill, SizeMode = PictureBoxSizeMode.Zoom, BackColor = SystemColors.AppWorkspace });
+				preview.Controls.Add(new PictureBox() { Name = "mPage", Image = page, Bounds = new Rectangle(0, 0, 520, 625), Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right, SizeMode = PictureBoxSizeMode.Zoom, BackColor = SystemColors.AppWorkspace });
+				Button close = new Button() { Name = "mCancel", Text = "Close", Bounds = new Rectangle(433, 631, 75, 23), Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
+				preview.Controls.Add(close);
+				preview.CancelButton = close;
 				preview.Run(this);
 			}
 		}
