@@ -178,14 +178,19 @@ namespace FeedbackExplorer.Tests
 					DataGridView grid = Ui.All<DataGridView>(synonyms).Single();
 					Assert.Equal("help, assistance, support", grid.Rows[0].Cells[0].Value);
 					grid.Rows[0].Cells[0].Value = "help, aid";
+					// A new group is typed into the new row, and Enter commits it.
+					grid.CurrentCell = grid.Rows[grid.NewRowIndex].Cells[0];
+					grid.BeginEdit(true);
+					grid.EditingControl.Text = "sail, canvas";
+					typeof(DataGridView).GetMethod("ProcessDataGridViewKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new KeyEventArgs(Keys.Enter) });
 					Ui.Command(synonyms, new FileSaveCommand());
 					string copy = Path.GetTempFileName();
 					Assert.True(synonyms.SaveTo(new Url(copy) { Tag = new FileSaveToCommand() }));
-					Assert.Contains("Words=\"help, aid\"", File.ReadAllText(copy));
+					Assert.Contains("Words=\"sail, canvas\"", File.ReadAllText(copy));
 					File.Delete(copy);
 
 					grid = Ui.All<DataGridView>(View<FeedbackExplorerIndexingSynonymEditor>(server)).Single();
-					Assert.Equal(new[] { "help, aid", "install, setup, installation", "shortcut, hotkey, key combination", "comment, feedback, remark" },
+					Assert.Equal(new[] { "help, aid", "install, setup, installation", "shortcut, hotkey, key combination", "comment, feedback, remark", "sail, canvas" },
 						grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells[0].Value));
 				});
 		}
@@ -276,12 +281,14 @@ namespace FeedbackExplorer.Tests
 		static string[] Properties(GridViewEditor view, params string[] fields)
 		{
 			string[] shown = null;
+			DialogResult closed = DialogResult.None;
 			Ui.Answer<PropertiesDialog>(d =>
 			{
 				shown = Ui.All<Dialog>(d).Select(p => p.Name).Concat(fields.Select(f => string.Join(",", d.Controls.Find("sync_attribute_" + f, true).Select(c => c.Text)))).ToArray();
-				Ui.Click(d, "mOK");
+				closed = Ui.Escape(d);
 			});
 			Ui.Command(view, new EditPropertiesCommand());
+			Assert.Equal(DialogResult.Cancel, closed);
 			return shown;
 		}
 	}

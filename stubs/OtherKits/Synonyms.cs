@@ -64,6 +64,9 @@ namespace TELTATRO.IndexingSynonymEditorKit
 			mGrid = new DataGridView() { Dock = DockStyle.Fill, RowHeadersVisible = true, AllowUserToDeleteRows = true };
 			mGrid.Columns.Add(new DataGridViewTextBoxColumn() { Name = "Words", HeaderText = "Synonyms (comma separated)", AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill });
 			mGrid.CellValueChanged += delegate { SyncDocument(); };
+			// Under Mono a value typed into the new row changes while it is still the new row: the
+			// row is written back once the user has added it.
+			mGrid.UserAddedRow += delegate { SyncDocument(); };
 			mGrid.UserDeletedRow += delegate { SyncDocument(); };
 			body.Controls.Add(mGrid);
 		}
