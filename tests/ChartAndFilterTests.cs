@@ -57,17 +57,6 @@ namespace FeedbackExplorer.Tests
 			return Ui.Command(view, new EditDateFilterCommand(), true);
 		}
 
-		// Presses the button and gives the result the dialog closes with; a dialog the press leaves
-		// open is closed, so that the fault fails the test instead of hanging it.
-		static DialogResult Press(Form dialog, string button)
-		{
-			Ui.Click(dialog, button);
-			DialogResult result = dialog.DialogResult;
-			if (result == DialogResult.None)
-				dialog.Close();
-			return result;
-		}
-
 		[Fact]
 		public void DateFilterNarrowsTheNextDownloadShowsOnTheToolbarAndSurvivesARestart()
 		{
@@ -94,7 +83,7 @@ namespace FeedbackExplorer.Tests
 							typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(from, new object[] { click });
 						seen.Add("from checked: " + from.Checked + ", " + from.CustomFormat);
 						from.Value = since;
-						seen.Add(Press(d, "mOK").ToString());
+						seen.Add(Ui.Press(d, "mOK").ToString());
 					});
 					Ui.Command(topics, new EditDateFilterCommand());
 					Program.Loaded(topics, before);
@@ -116,7 +105,7 @@ namespace FeedbackExplorer.Tests
 						ListBox list = Ui.Find<ListBox>(d, "mPresetList");
 						seen.Add("preset, range enabled: " + Ui.Find<DateTimePicker>(d, "mFromDateTime").Enabled + ", list enabled: " + list.Enabled);
 						list.SelectedItem = list.Items.Cast<DialogItem>().Single(i => DateFilterPreset.ThisYear.Equals(i.Key));
-						seen.Add(Press(d, "mOK").ToString());
+						seen.Add(Ui.Press(d, "mOK").ToString());
 					});
 					Ui.Command(again, new EditDateFilterCommand());
 					Program.Loaded(again, before);
@@ -129,7 +118,7 @@ namespace FeedbackExplorer.Tests
 					Ui.Answer<DateFilterDialog>(d =>
 					{
 						Ui.Find<CheckBox>(d, "mEnabled").Checked = false;
-						seen.Add(Press(d, "mCancel").ToString());
+						seen.Add(Ui.Press(d, "mCancel").ToString());
 					});
 					Assert.True(Ui.Command(again, new EditDateFilterCommand()).Aborted);
 					DateTime end = DateTime.Now.AddMilliseconds(300);
@@ -193,7 +182,7 @@ namespace FeedbackExplorer.Tests
 					{
 						ListBox list = Ui.Find<ListBox>(d, "mColumns");
 						list.SelectedItem = list.Items.Cast<DialogItem>().Single(i => "CommentCount".Equals(i.Key));
-						Press(d, "mOK");
+						Ui.Press(d, "mOK");
 					});
 					Ui.Command(topics, new MiscSelectChartingColumnCommand());
 					Series series = chart.Series.Single();

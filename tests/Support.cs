@@ -142,12 +142,29 @@ namespace FeedbackExplorer.Tests
 		}
 
 		/// <summary>
-		/// Presses Escape in the dialog and gives the result it closes with; a dialog that Escape
-		/// leaves open is closed, so that the fault fails the test instead of hanging it.
+		/// Presses the button and gives the result the dialog closes with.
+		/// </summary>
+		public static DialogResult Press(Form dialog, string button)
+		{
+			Click(dialog, button);
+			return ClosedWith(dialog);
+		}
+
+		/// <summary>
+		/// Presses Escape in the dialog and gives the result it closes with.
 		/// </summary>
 		public static DialogResult Escape(Form dialog)
 		{
 			typeof(Form).GetMethod("ProcessDialogKey", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(dialog, new object[] { Keys.Escape });
+			return ClosedWith(dialog);
+		}
+
+		/// <summary>
+		/// The result the dialog closes with; a dialog left open is closed, so that the fault fails
+		/// the test instead of hanging it.
+		/// </summary>
+		static DialogResult ClosedWith(Form dialog)
+		{
 			DialogResult result = dialog.DialogResult;
 			if (result == DialogResult.None)
 				dialog.Close();
