@@ -147,6 +147,7 @@ namespace FeedbackExplorer.Tests
 					Assert.Equal(new[] { "100|1", "80|2" }, Rows(ratings, "Rating", "RatingCount"));
 					Select(ratings, "Rating", "80");
 					CommandRouter.UpdateUI(ratings);
+					Assert.False(Ui.Command(ratings, new EditCommentAcceptCommand(), true).Enabled);
 					Assert.True(ratings.GridView.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Delete Ratings").Enabled);
 					Act(ratings, new EditDeleteTopicRatingsCommand());
 					Assert.Equal(new[] { "100|1" }, Rows(ratings, "Rating", "RatingCount"));
@@ -203,6 +204,9 @@ namespace FeedbackExplorer.Tests
 				{
 					var comments = View<FeedbackExplorerCommentsGridViewEditor>(server);
 					string[] before = Rows(comments, "CommentID", "Status");
+					Select(comments, "CommentID");	// with no row selected, no status can be set
+					Assert.All(new Command[] { new EditCommentAcceptCommand(), new EditCommentNeedsReviewCommand(), new EditCommentHideCommand() },
+						c => Assert.False(Ui.Command(comments, c, true).Enabled));
 					Select(comments, "CommentID", "1", "3");
 					int asked = 0;
 					Action no = () => Ui.Answer<Dialog>(d => { asked++; Ui.Click(d, "mCancel"); });

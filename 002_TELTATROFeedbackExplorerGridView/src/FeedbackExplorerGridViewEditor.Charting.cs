@@ -760,10 +760,12 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 		{
 			if (cc.InUpdate)
 			{
-				// Accept, hide and needs-review are always enabled in update mode. Their action
-				// sets the target status as the argument and delegates to
-				// OnEditCommentStatusCommand, which confirms and sends it.
-				cc.Enabled = true;
+				// Accept, hide and needs-review are enabled as the status command is: in the
+				// comment-listing editors with at least one selected row. Their action sets the
+				// target status as the argument and delegates to OnEditCommentStatusCommand, which
+				// confirms and sends it.
+				cc.Enabled = ((this is FeedbackExplorerTopicCommentsGridViewEditor || this is FeedbackExplorerCommentsGridViewEditor) &&
+					GridView.SelectedRows.Count > 0);
 				return true;
 			}
 
@@ -780,7 +782,8 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 		{
 			if (cc.InUpdate)
 			{
-				cc.Enabled = true;
+				cc.Enabled = ((this is FeedbackExplorerTopicCommentsGridViewEditor || this is FeedbackExplorerCommentsGridViewEditor) &&
+					GridView.SelectedRows.Count > 0);
 				return true;
 			}
 
@@ -797,7 +800,8 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 		{
 			if (cc.InUpdate)
 			{
-				cc.Enabled = true;
+				cc.Enabled = ((this is FeedbackExplorerTopicCommentsGridViewEditor || this is FeedbackExplorerCommentsGridViewEditor) &&
+					GridView.SelectedRows.Count > 0);
 				return true;
 			}
 
