@@ -204,8 +204,7 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit {
             if (InitialDateFilterPreset == DateFilterPreset.Custom)
             {
                 mRange.Checked = true;
-                DateTime? d = InitialFromDateTime;
-                if (d != null)
+                if (InitialFromDateTime != null)
                 {
                     mFromDateTime.Checked = true;
                     SetControl(mFromDateTime, InitialFromDateTime);

@@ -301,8 +301,7 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 				}
 				// The shown value is set only when a filter was saved. Otherwise cc.Value is left
 				// untouched.
-				string filter = Registry.GetString("CommentStatusFilter", null);
-				if (filter != null) {
+				if (Registry.GetString("CommentStatusFilter", null) != null) {
 					cc.Value = Registry.GetEnumValue<CommentStatus>("CommentStatusFilter", CommentStatus.Accepted);
 				}
 				return true;

@@ -431,9 +431,7 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 
 			// The dialog receives the grid itself and the X value column as its reserved column.
 			// RefreshChart then reads the resulting GridView.GraphColumns.
-			IChartingController cont = RootEditor.LoadChartingController();
-
-			using (IManageChartingColumnsDialog dlg = cont.CreateColumnsDialog())
+			using (IManageChartingColumnsDialog dlg = RootEditor.LoadChartingController().CreateColumnsDialog())
 			{
 				dlg.SingleSelectChartColumn = true;
 				dlg.SourceDataGridView = GridView;
@@ -947,11 +945,7 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 				XmlNode body = XmlNodeWrapper.LookupChild(node, "Body");
 				if (body != null)
 					return body.InnerText;
-				string comment = XmlNodeWrapper.GetAttributeString(node, "Comment", null);
-				if (comment != null)
-					return comment;
-				else
-					return null;
+				return XmlNodeWrapper.GetAttributeString(node, "Comment", null);
 			}
 			else
 				return base.GetColumn(node, attribute);
@@ -1054,15 +1048,9 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 			// The target extension picks the delimiter, tab for .txt and comma for .csv. Any other
 			// extension is handed to the base editor.
 			if (url.HasExtensionIn("txt"))
-			{
-				MemoryStream ms = GridView.ExportText(true, "\t");
-				return ms;
-			}
+				return GridView.ExportText(true, "\t");
 			else if (url.HasExtensionIn("csv"))
-			{
-				MemoryStream ms = GridView.ExportText(true, ",");
-				return ms;
-			}
+				return GridView.ExportText(true, ",");
 
 			return base.SaveToMemory(url);
 		}

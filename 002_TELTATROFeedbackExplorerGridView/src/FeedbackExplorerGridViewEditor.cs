@@ -362,8 +362,7 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 			// The previous document is kept only to tell a refresh from a first load. A refresh
 			// re-applies the grid's existing sort, while a first load applies the initial sort.
 			XmlDocument doc = Document;
-			OpenXmlDocumentCustomBackgroundWorker w2 = (OpenXmlDocumentCustomBackgroundWorker)w;
-			Document = w2.Document;
+			Document = ((OpenXmlDocumentCustomBackgroundWorker)w).Document;
 			LoadData();
 			if (doc != null)
 				GridView.Resort();

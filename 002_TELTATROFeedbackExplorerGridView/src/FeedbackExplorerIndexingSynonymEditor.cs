@@ -179,13 +179,9 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit {
                     pd.Text = S.Get(19, "Uploading new synonyms to the Feedback Server...");
 					pd.BackgroundWorker = w;
 
-					DialogResult dr;
-					{
-                        dr = pd.Run(this);
-					}
 					// Returns true only when the progress dialog ends with OK; a cancel or any
 					// other result reports the save as failed.
-					return dr == DialogResult.OK;
+					return pd.Run(this) == DialogResult.OK;
 				}
 			}
 		}

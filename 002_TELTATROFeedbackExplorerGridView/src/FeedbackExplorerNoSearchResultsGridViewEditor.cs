@@ -162,8 +162,7 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 			{
 				if (column.Name == "SearchCount")
 				{
-					int men = XmlNodeWrapper.GetAttributeInt(node, "SearchCount", -1);					
-					row.Cells[column.Name].Value = men;
+					row.Cells[column.Name].Value = XmlNodeWrapper.GetAttributeInt(node, "SearchCount", -1);
 				}
 			}
 		}

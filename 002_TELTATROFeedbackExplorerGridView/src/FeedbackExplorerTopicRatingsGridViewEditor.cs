@@ -215,8 +215,7 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 			// save old document to preserve sorting
 			XmlDocument oldDocument = Document;
 
-			OpenXmlDocumentCustomBackgroundWorker worker = (OpenXmlDocumentCustomBackgroundWorker)w;
-			Document = worker.Document;
+			Document = ((OpenXmlDocumentCustomBackgroundWorker)w).Document;
 
             // Maps each rating value to its number of occurrences, and records without a Rating
             // attribute are counted under -1. Example: records rated 80, 80 and 100 give {80: 2,
@@ -289,10 +288,8 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 				return true;
 			}
 
-			Editor parent = ParentEditor;
 			// If the parent refuses to close, the command is marked aborted.
-			bool closed = parent.PerformClose();
-			cc.Aborted = !closed;
+			cc.Aborted = !ParentEditor.PerformClose();
 			return true;
 		}
 		#endregion
