@@ -96,7 +96,7 @@ namespace TELTATRO.FeedbackExplorerTopicEditorKit {
 		}
 
 		/// <summary>
-		/// Trace: OpenAs "lhcomments" returns an editor whatever the extension. OpenAs empty with
+		/// OpenAs "lhcomments" returns an editor whatever the extension. OpenAs empty with
 		/// extension lhtopic fails the first inner test and is caught by the second block. Any
 		/// other non-empty OpenAs returns null. Opens, by contrast, accepts only "lhtopic".
 		/// </summary>

@@ -323,7 +323,7 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 		{
 		}
 		#endregion //Columns
-		#region Open3
+		#region Open
 
 		/// <summary>
 		/// Opens from our local disk the document specified.
@@ -341,8 +341,8 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 			BeginLoadProject();
 		}
 
-		#endregion //Open3
-		#region AutoDownload3
+		#endregion //Open
+		#region AutoDownload
 
 		/// <summary>
 		/// Handles AutoDownload.
@@ -374,8 +374,8 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 			CommandRouter.UpdateUI(this);
 		}
 
-		#endregion //AutoDownload3
-		#region Download3
+		#endregion //AutoDownload
+		#region Download
 
 		/// <summary>
 		/// Starts loading the project.
@@ -404,7 +404,7 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 			}
 		}
 
-		#endregion //Download3
+		#endregion //Download
 		#region Registry
 		/// <summary>
 		/// Load any settings that belong to us.

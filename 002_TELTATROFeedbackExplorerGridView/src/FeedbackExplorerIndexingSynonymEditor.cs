@@ -139,12 +139,12 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit {
 		/// is opened instead.
 		/// </summary>
 		protected override void OpenDownloadedDocument(CustomBackgroundWorker w) {
-			GetTargetSynonymFileCustomBackgroundWorker w2 =
+			GetTargetSynonymFileCustomBackgroundWorker worker =
 				(GetTargetSynonymFileCustomBackgroundWorker)w;
 
 			var file = new SynonymFile();
-			if (w2.Document != null)
-				file.LoadDocument(w2.Document);
+			if (worker.Document != null)
+				file.LoadDocument(worker.Document);
 
 			// The loaded SynonymFile reaches Open through the Url's Tag; this code never reads the
 			// path itself.

@@ -265,7 +265,7 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 
 		#endregion
 
-		#region HelpWordsDataGridView Events
+		#region LoadNotes
 		protected override void LoadEmptyNote()
 		{
 			LoadNoTopicNote();

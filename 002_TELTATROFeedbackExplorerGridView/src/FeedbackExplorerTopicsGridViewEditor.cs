@@ -234,9 +234,9 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 				return;
 			}
 
-			IUrl coreService = Project.CreateServiceUrlSecure();
+			IUrl url = Project.CreateServiceUrlSecure();
 			// Only the date range narrows this request; there is no status filter for topics.
-			GetTopicsCustomBackgroundWorker worker = new GetTopicsCustomBackgroundWorker(ExecContext, coreService, Project.LiveHelpKey, mFromDateTimeFilter, mToDateTimeFilter);
+			GetTopicsCustomBackgroundWorker worker = new GetTopicsCustomBackgroundWorker(ExecContext, url, Project.LiveHelpKey, mFromDateTimeFilter, mToDateTimeFilter);
 			BeginDownloadDocument(worker);
 		}
 		/// <summary>
