@@ -3,11 +3,11 @@
 # on port 8090, then the program with the sample project; the stand-in stops with the program.
 set -e
 cd "$(dirname "$0")"
-dotnet build 003_AppFeedbackExplorer/FeedbackExplorer.csproj
+dotnet build src/App.FeedbackExplorer/FeedbackExplorer.csproj
 dotnet build stubs/FeedbackServer/FeedbackServer.csproj
 mono stubs/FeedbackServer/bin/Debug/net48/FeedbackServer.exe 8090 stubs/FeedbackServer/SampleData.xml &
 SERVER=$!
 trap 'kill $SERVER' EXIT
 sleep 1
-cd 003_AppFeedbackExplorer/bin/Debug/net48
+cd src/App.FeedbackExplorer/bin/Debug/net48
 mono FeedbackExplorer.exe samples/Sample.fbconf
