@@ -116,38 +116,38 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 			
 			// Definition of the CSHID column.
 			cellStyle = new DataGridViewCellStyle();
-			DataGridViewTextBoxColumn sync_attribute_CSHID = new DataGridViewTextBoxColumn();
-			sync_attribute_CSHID.DefaultCellStyle = cellStyle;
-			sync_attribute_CSHID.HeaderText = S.Get(114 ,"CSH ID");
-			sync_attribute_CSHID.Name = "CSHID";
-			sync_attribute_CSHID.Resizable = System.Windows.Forms.DataGridViewTriState.True;
-			sync_attribute_CSHID.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.NotSet;
-			sync_attribute_CSHID.ReadOnly = true;
-			view.Columns.Add(sync_attribute_CSHID);
+			DataGridViewTextBoxColumn cshIdColumn = new DataGridViewTextBoxColumn();
+			cshIdColumn.DefaultCellStyle = cellStyle;
+			cshIdColumn.HeaderText = S.Get(114 ,"CSH ID");
+			cshIdColumn.Name = "CSHID";
+			cshIdColumn.Resizable = System.Windows.Forms.DataGridViewTriState.True;
+			cshIdColumn.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.NotSet;
+			cshIdColumn.ReadOnly = true;
+			view.Columns.Add(cshIdColumn);
 			
-			// Definition of the sync_attribute_Path column.
+			// Definition of the Path column.
 			cellStyle = new DataGridViewCellStyle();
-			DataGridViewTextBoxColumn sync_attribute_Path = new DataGridViewTextBoxColumn();
-			sync_attribute_Path.DefaultCellStyle = cellStyle;
-			sync_attribute_Path.HeaderText = S.Get(115, "Path");
-			sync_attribute_Path.Name = "Path";
-			sync_attribute_Path.Resizable = System.Windows.Forms.DataGridViewTriState.True;
-			sync_attribute_Path.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.NotSet;
-			sync_attribute_Path.ReadOnly = true;
-			sync_attribute_Path.Width = 300;
-			view.Columns.Add(sync_attribute_Path);
+			DataGridViewTextBoxColumn pathColumn = new DataGridViewTextBoxColumn();
+			pathColumn.DefaultCellStyle = cellStyle;
+			pathColumn.HeaderText = S.Get(115, "Path");
+			pathColumn.Name = "Path";
+			pathColumn.Resizable = System.Windows.Forms.DataGridViewTriState.True;
+			pathColumn.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.NotSet;
+			pathColumn.ReadOnly = true;
+			pathColumn.Width = 300;
+			view.Columns.Add(pathColumn);
 			
 			// Definition of the CshCallCount column.
 			cellStyle = new DataGridViewCellStyle();
-			DataGridViewTextBoxColumn sync_attribute_CshCallCount = new DataGridViewTextBoxColumn();
-			sync_attribute_CshCallCount.DefaultCellStyle = cellStyle;
-			sync_attribute_CshCallCount.HeaderText = S.Get(116,"Call Count");
-			sync_attribute_CshCallCount.Name = "CshCallCount";
-			sync_attribute_CshCallCount.Resizable = System.Windows.Forms.DataGridViewTriState.True;
-			sync_attribute_CshCallCount.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.NotSet;
-			sync_attribute_CshCallCount.ValueType = typeof(int);
-			sync_attribute_CshCallCount.ReadOnly = true;
-			view.Columns.Add(sync_attribute_CshCallCount);
+			DataGridViewTextBoxColumn callCountColumn = new DataGridViewTextBoxColumn();
+			callCountColumn.DefaultCellStyle = cellStyle;
+			callCountColumn.HeaderText = S.Get(116,"Call Count");
+			callCountColumn.Name = "CshCallCount";
+			callCountColumn.Resizable = System.Windows.Forms.DataGridViewTriState.True;
+			callCountColumn.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.NotSet;
+			callCountColumn.ValueType = typeof(int);
+			callCountColumn.ReadOnly = true;
+			view.Columns.Add(callCountColumn);
 
 			LoadFillerColumn(view);
 			// CshCallCount is plotted against the CSHID values named by ChartAxisXValueColumn.

@@ -143,29 +143,29 @@ namespace TELTATRO.FeedbackExplorerGridViewEditorKit
 		{
 			DataGridViewCellStyle cellStyle;
 
-			// Definition of the sync_attribute_Rating column.
+			// Definition of the Rating column.
 			cellStyle = new DataGridViewCellStyle();
-			DataGridViewTextBoxColumn sync_attribute_Rating = new DataGridViewTextBoxColumn();
-			sync_attribute_Rating.DefaultCellStyle = cellStyle;
-			sync_attribute_Rating.HeaderText = S.Get(37, "Rating");
-			sync_attribute_Rating.Name = "Rating";
-			sync_attribute_Rating.Resizable = System.Windows.Forms.DataGridViewTriState.True;
-			sync_attribute_Rating.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.NotSet;
-			sync_attribute_Rating.ValueType = typeof(int);
-			sync_attribute_Rating.ReadOnly = true;
-			view.Columns.Add(sync_attribute_Rating);
+			DataGridViewTextBoxColumn ratingColumn = new DataGridViewTextBoxColumn();
+			ratingColumn.DefaultCellStyle = cellStyle;
+			ratingColumn.HeaderText = S.Get(37, "Rating");
+			ratingColumn.Name = "Rating";
+			ratingColumn.Resizable = System.Windows.Forms.DataGridViewTriState.True;
+			ratingColumn.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.NotSet;
+			ratingColumn.ValueType = typeof(int);
+			ratingColumn.ReadOnly = true;
+			view.Columns.Add(ratingColumn);
 			
-			// Definition of the sync_attribute_RatingCount column.
+			// Definition of the RatingCount column.
 			cellStyle = new DataGridViewCellStyle();
-			DataGridViewTextBoxColumn sync_attribute_RatingCount = new DataGridViewTextBoxColumn();
-			sync_attribute_RatingCount.DefaultCellStyle = cellStyle;
-			sync_attribute_RatingCount.HeaderText = "Rating Count";
-			sync_attribute_RatingCount.Name = "RatingCount";
-			sync_attribute_RatingCount.Resizable = System.Windows.Forms.DataGridViewTriState.True;
-			sync_attribute_RatingCount.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.NotSet;
-			sync_attribute_RatingCount.ValueType = typeof(int);
-			sync_attribute_RatingCount.ReadOnly = true;
-			view.Columns.Add(sync_attribute_RatingCount);
+			DataGridViewTextBoxColumn ratingCountColumn = new DataGridViewTextBoxColumn();
+			ratingCountColumn.DefaultCellStyle = cellStyle;
+			ratingCountColumn.HeaderText = "Rating Count";
+			ratingCountColumn.Name = "RatingCount";
+			ratingCountColumn.Resizable = System.Windows.Forms.DataGridViewTriState.True;
+			ratingCountColumn.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.NotSet;
+			ratingCountColumn.ValueType = typeof(int);
+			ratingCountColumn.ReadOnly = true;
+			view.Columns.Add(ratingCountColumn);
 			
 			LoadFillerColumn(view);
 			// Only RatingCount is listed as a graph column; Rating supplies the X values through
