@@ -1,5 +1,6 @@
 /*
- * The feedback views, each filled from the server stand-in through its own editor class.
+ * The feedback views, each filled from the server stand-in through its own editor class, and closed
+ * with File > Close.
  */
 using System;
 using System.Linq;
@@ -34,6 +35,41 @@ namespace FeedbackExplorer.Tests
 
 					DataGridView grid = Ui.All<DataGridView>(view)[0];
 					Assert.Contains(grid.Rows.Cast<DataGridViewRow>(), r => !r.IsNewRow && !string.IsNullOrEmpty(Convert.ToString(r.Cells[column].Value)));
+				});
+		}
+
+		[Fact]
+		public void FileCloseWithTheFocusInAViewClosesItsTabAndShowsTheTabThatTakesItsPlace()
+		{
+			using (Server server = new Server())
+				Ui.Run(() =>
+				{
+					var mdi = Program.Start();
+					var topics = Program.Open<FeedbackExplorerTopicsGridViewEditor>(mdi, server);
+					Action<Editor, Control, Editor> close = (view, focus, next) =>
+					{
+						focus.Focus();
+						Ui.Command(mdi, new FileCloseCommand());
+						Assert.True(view.IsDisposed);
+						Assert.Same(next, mdi.ActiveEditor);
+						Assert.True(next.Visible);
+					};
+					// The rightmost tab, then one with a tab after it.
+					var comments = Program.Show<FeedbackExplorerCommentsGridViewEditor>(mdi);
+					close(comments, comments.GridView, topics);
+					comments = Program.Show<FeedbackExplorerCommentsGridViewEditor>(mdi);
+					var calls = Program.Show<FeedbackExplorerCshCallsGridViewEditor>(mdi);
+					mdi.ShowView(typeof(FeedbackExplorerCommentsGridViewEditor));
+					close(comments, comments.GridView, calls);
+
+					// A Topic View closes whole from its Comments tab.
+					topics.GridView.ClearSelection();
+					topics.GridView.Rows[0].Selected = true;
+					Ui.Command(topics, new EditPropertiesCommand());
+					var topic = mdi.ActiveEditor;
+					var topicComments = Ui.All<FeedbackExplorerTopicCommentsGridViewEditor>(topic).Single();
+					Program.Loaded(topicComments);
+					close(topic, topicComments.GridView, calls);
 				});
 		}
 

@@ -342,7 +342,16 @@ namespace TELTATRO.AppKit
 			if (host is Form)
 				((Form)host).Close();
 			else if (host is TabPage)
+			{
+				// Mono's tab control moves the focus through a stale index when the page that holds it
+				// goes, and leaves the page that takes its place hidden: it takes the focus first, and
+				// shows that page after.
+				TabControl tabs = (TabControl)host.Parent;
+				tabs.Focus();
 				host.Dispose();
+				if (tabs.SelectedTab != null)
+					tabs.SelectedTab.Show();
+			}
 			else
 				Dispose();
 			return true;
